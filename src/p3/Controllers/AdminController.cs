@@ -1,0 +1,228 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Web;
+using System.Web.Mvc;
+using System.Collections;
+using p3.Models;
+
+namespace p3.Controllers
+{
+    public class AdminController : Controller
+    {
+
+        DatabaseEntities1 sdc = new DatabaseEntities1();
+ 
+        public ActionResult MainAdmin()
+        {
+            return View();
+        }
+        public ActionResult SignOut()
+        {
+            return Redirect("/Home/Index");
+        }
+
+     public ActionResult Messages()
+      {
+
+
+        ArrayList AL = new ArrayList();
+        
+        foreach (Contact item in sdc.Contacts)
+        {
+            AL.Add(item);
+        }
+        return View(AL);
+        }
+
+      public ActionResult Search(string str)
+        {
+            
+            var id = sdc.Users.Where(x => x.UserName.Contains(str)).ToList();
+       return View(id);
+        }
+
+
+      public ActionResult ViewUsers()
+      {
+        ArrayList AL = new ArrayList();
+        
+        foreach (User item in sdc.Users)
+        {
+          AL.Add(item);
+        }
+        return View(AL);
+      }
+
+    public ActionResult AdmissionForms()
+      {
+
+
+        ArrayList AL = new ArrayList();
+        
+        foreach (Admission item in sdc.Admissions)
+        {
+            AL.Add(item);
+        }
+        return View(AL);
+        }
+
+      public ActionResult ScholorForms()
+      {
+
+
+        ArrayList AL = new ArrayList();
+        
+        foreach (Scholorship item in sdc.Scholorships)
+        {
+            AL.Add(item);
+        }
+        return View(AL);
+      }
+      
+
+      public ActionResult DeleteForm(int id)
+      {
+        var Edit = (from it in sdc.Admissions where it.Id == id select it).First();
+
+        Session["UId"] = Edit.FormNo;
+
+        sdc.Admissions.Remove(Edit); //delete from table
+        sdc.SaveChanges();
+
+        return Redirect("SetValue");
+
+      }
+
+      public ActionResult SetValue()
+      {
+
+        int id = (int)Session["UId"];
+
+
+        var x = (from it in sdc.Users where it.Id == id select it).First();
+        string s = "asd";
+        x.chkAdmsn = s;
+        sdc.Entry(x).State = System.Data.EntityState.Modified;
+        sdc.SaveChanges();
+
+
+        return Redirect("AdmissionForms");
+
+      }
+
+      public ActionResult AddForms(string id, string sn, string fn, string dob, string cn, string ad, string cl, string em)
+      {
+
+
+        Student s = new Student();
+        s.Name = sn;
+        s.FName = fn;
+        s.Address = ad;
+        s.Class = cl;
+        s.ContactNO = cn;
+        s.Email = em;
+        s.DateofBirth = dob;
+        
+        
+        s.RollNo = int.Parse(id);
+
+
+        sdc.Students.Add(s);
+        sdc.SaveChanges();
+        Session["df"] = id;
+        return Redirect("Delete");
+      }
+
+      public ActionResult Delete()
+      {
+        
+          string id = (string)Session["df"];
+        int i = int.Parse(id);
+
+          var Edit = (from it in sdc.Admissions where it.FormNo == i select it).First();
+        
+
+
+        sdc.Admissions.Remove(Edit);
+        sdc.SaveChanges();
+
+        return Redirect("MainAdmin");
+
+      }
+
+      public ActionResult DeleteUser(int id)
+      {
+        var Edit = (from it in sdc.Users where it.Id == id select it).First();
+        sdc.Users.Remove(Edit);
+        sdc.SaveChanges();
+
+        return Redirect("ViewUsers");
+      }
+
+      public ActionResult DeleteMessage(int id)
+      {
+        var Edit = (from it in sdc.Contacts where it.Id == id select it).First();
+        sdc.Contacts.Remove(Edit);
+        sdc.SaveChanges();
+
+        return Redirect("Messages");
+      }
+
+
+      public ActionResult AddSForms(string id)
+      {
+        int i = int.Parse(id);
+        var Edit = (from it in sdc.Scholorships where it.RollNo == i select it).First();
+
+
+
+        sdc.Scholorships.Remove(Edit);
+        sdc.SaveChanges();
+       Session["SId"] = i;  
+
+
+        return Redirect("SetValueS");
+      }
+      public ActionResult SetValueS()
+      {
+        int id = (int)Session["SId"];
+
+
+        var x = (from it in sdc.Users where it.Id == id select it).First();
+        string s = "done";
+        x.chkSch = s;
+        sdc.Entry(x).State = System.Data.EntityState.Modified;
+        sdc.SaveChanges();
+
+
+        return Redirect("ScholorForms");
+      }
+      
+      public ActionResult DeleteSForm(int id)
+      {
+        var Edit = (from it in sdc.Scholorships where it.Id == id select it).First();
+
+        Session["USId"] = Edit.RollNo;
+        sdc.Scholorships.Remove(Edit);
+        sdc.SaveChanges();
+
+        return Redirect("SetValueSC");
+      }
+
+      public ActionResult SetValueSC()
+      {
+        int id = (int)Session["USId"];
+
+
+        var x = (from it in sdc.Users where it.Id == id select it).First();
+        string s = "delt";
+        x.chkSch = s;
+        sdc.Entry(x).State = System.Data.EntityState.Modified;
+        sdc.SaveChanges();
+
+
+        return Redirect("ScholorForms");
+      }
+    }
+}

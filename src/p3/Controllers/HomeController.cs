@@ -1,0 +1,273 @@
+using System;
+using System.Linq;
+using System.Web;
+using System.Web.Mvc;
+using p3.Models;
+
+namespace p3.Controllers
+{
+    public class HomeController : Controller
+    {
+
+        DatabaseEntities1 sdc = new DatabaseEntities1();
+
+
+        public ActionResult Index()
+        {
+            return View();
+        }
+
+        public ActionResult SignInUser(string name, string password)
+        {
+
+            if (name.Equals("admin") && password.Equals("admin"))
+                return Redirect("/Admin/MainAdmin");
+            try
+            {
+                var User = (from x in sdc.Users where x.UserName.Equals(name) && x.Password.Equals(password) select x).First();
+                Session["Name"] = name;
+                Session["UId"] = User.Id;
+
+                return Redirect("/Home/MainHome");
+            }
+            catch (Exception e)
+            {
+                ViewBag.Invalid = "invalid";
+                return View("Index");
+            }
+        }
+
+        public ActionResult SignUpUser(string name, string email, string password, string cpass)
+        {
+
+            if (!password.Equals(cpass))
+            {
+                ViewBag.Invalid = "wrong";
+                return View("Index");
+            }
+            try
+            {
+                User user = new User();
+
+                user.UserName = name;
+                user.Email = email;
+                user.Password = password;
+
+                sdc.Users.Add(user);
+                sdc.SaveChanges();
+
+                Session["Name"] = name;
+                Session["UId"] = user.Id;
+
+                return Redirect("MainHome");
+            }
+            catch (Exception e)
+            {
+
+                ViewBag.InvalidSignUp = "invalid";
+                return Redirect("Index");
+
+            }
+        }
+
+        public ActionResult AddmissionsForm(string sname, string id, string sdob, string fname, string email, string contact, string address, string clas)
+        {
+            try
+            {
+
+
+            Admission Admn = new Admission();
+
+            Admn.Name = sname;
+            Admn.FatherName = fname;
+            Admn.Address = address;
+            Admn.Class = clas;
+            Admn.ContactNo = contact;
+            Admn.Email = email;
+            Admn.DateofBirth = sdob;
+            Admn.FormNo = int.Parse(id);
+            
+
+
+
+            sdc.Admissions.Add(Admn);
+            sdc.SaveChanges();
+                
+                return Redirect("SetValue");
+            }
+            catch (Exception e)
+            {
+                
+                return Redirect("Index");
+
+            }
+        }
+        public ActionResult SetValue()
+        {
+            int id = (int)Session["UId"];
+
+            var x = (from it in sdc.Users where it.Id == id select it).First();
+            x.chkAdmsn = "1";
+            sdc.Entry(x).State = System.Data.EntityState.Modified;
+            sdc.SaveChanges();
+            return Redirect("Admissions");
+        }
+
+        public ActionResult ScholorshipForm(string sname, string fname, int AnnualIncome, int AnnulExpense, string FOccu, string FCntct)
+        {
+            try
+            {
+
+
+            Scholorship S = new Scholorship();
+            S.StdName = sname;
+            S.FName = fname;
+            S.AnnualIncome = AnnualIncome;
+            S.AnnualExpenses = AnnulExpense;
+            S.FOccupation = FOccu;
+            S.FContact = FCntct;
+
+
+            sdc.Scholorships.Add(S);
+            sdc.SaveChanges();
+            Session["Admsn"] = "done";
+            return Redirect("Scholorships");
+            }
+            catch (Exception e)
+            {
+                
+                return Redirect("Index");
+            }
+        }
+
+
+
+        public ActionResult AddMsg(string name, string email, string msg)
+        {
+            try
+            {
+            Contact C = new Contact();
+            C.VName = name;
+            C.VEmail = email;
+            C.VMessage = msg;
+
+
+            sdc.Contacts.Add(C);
+            sdc.SaveChanges();
+            return Redirect("MainHome");
+            }
+            catch (Exception e)
+            {
+
+                return Redirect("Index");
+            }
+        }
+
+
+
+    public ActionResult SignOut()
+    {
+      return Redirect("Index");
+    }
+
+
+
+
+
+
+    public ActionResult MainHome()
+        {
+            return View();
+        }
+
+        public ActionResult About()
+        {
+            return View();
+        }
+
+        public ActionResult Contact()
+        {
+            return View();
+        }
+    
+        public ActionResult Admissions()
+        {
+            foreach (Admission A in sdc.Admissions)
+            {
+                if(A.FormNo.Equals(Session["UId"]))
+                {
+                    return Redirect("Admisn");
+      
+                }
+            }
+
+            foreach (User U in sdc.Users)
+            {
+                if(U.Id.Equals(Session["UId"]))
+                {
+                  string s = "asd";
+                  if (U.chkAdmsn.Equals(s))
+                  {
+                    ViewBag.Reject = "reject";
+                    return View();
+                  }
+                }
+            }
+
+
+            return View();
+        }
+
+    public ActionResult Admisn()
+    {
+      foreach (Student S in sdc.Students)
+      {
+        if (S.RollNo.Equals(Session["UId"]))
+        {
+          return Redirect("AcceptForm");
+
+        }
+      }
+
+
+      
+      return View();
+    }
+
+    public ActionResult Scholorships()
+        {
+        DatabaseEntities1 co = sdc;
+        foreach (Scholorship s in co.Scholorships)
+        {
+          if (s.RollNo.Equals(Session["UId"]))
+          {
+            return Redirect("S");
+
+          }
+        }
+
+        foreach (Student S in sdc.Students)
+        {
+          if (S.RollNo.Equals(Session["UId"]))
+          {
+            return View();
+          }
+        }
+        return Redirect("Schrshp");
+      }
+
+        public ActionResult S()
+        {
+            return View();
+        }
+
+        public ActionResult Schrshp()
+        {
+            return View();
+        }
+        public ActionResult AcceptForm()
+        {
+            return View();
+        }
+    }
+}
