@@ -1,8 +1,6 @@
 using OSIsoft.AF;
 using OSIsoft.AF.PI;
 using OSIsoft.AF.Asset;
-using OSIsoft.AF.Data;
-using OSIsoft.AF.Time;
 using OSIsoft.AF.UnitsOfMeasure;
 
 namespace PI

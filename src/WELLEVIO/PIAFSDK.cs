@@ -518,10 +518,8 @@ namespace WELLEVIO
         public static string GetElementById(string id)
         {
             object element = GetElementByIdInternal(database.Elements, id);
-            // The error text is itself serialised, so the caller gets a quoted JSON string, not an
-            // object.
             if (element == null)
-                return ConvertToJson("{\"error\":\"object not found\"}");
+                return "{\"error\":\"object not found\"}";
             return ConvertToJson(element);
         }
 
