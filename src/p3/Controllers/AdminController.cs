@@ -103,7 +103,7 @@ namespace p3.Controllers
         var x = (from it in sdc.Users where it.Id == id select it).First();
         string s = "asd";
         x.chkAdmsn = s;
-        sdc.Entry(x).State = System.Data.EntityState.Modified;
+        sdc.Entry(x).State = System.Data.Entity.EntityState.Modified;
         sdc.SaveChanges();
 
 
@@ -192,7 +192,7 @@ namespace p3.Controllers
         var x = (from it in sdc.Users where it.Id == id select it).First();
         string s = "done";
         x.chkSch = s;
-        sdc.Entry(x).State = System.Data.EntityState.Modified;
+        sdc.Entry(x).State = System.Data.Entity.EntityState.Modified;
         sdc.SaveChanges();
 
 
@@ -218,7 +218,7 @@ namespace p3.Controllers
         var x = (from it in sdc.Users where it.Id == id select it).First();
         string s = "delt";
         x.chkSch = s;
-        sdc.Entry(x).State = System.Data.EntityState.Modified;
+        sdc.Entry(x).State = System.Data.Entity.EntityState.Modified;
         sdc.SaveChanges();
 
 

@@ -68,7 +68,7 @@ namespace p3.Controllers
 
       x.Date = date;
       x.EventDescription = des;
-      de.Entry(x).State = System.Data.EntityState.Modified;
+      de.Entry(x).State = System.Data.Entity.EntityState.Modified;
       de.SaveChanges();
 
       return Redirect("UpdateEvents");

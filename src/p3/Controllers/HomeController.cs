@@ -108,7 +108,7 @@ namespace p3.Controllers
 
             var x = (from it in sdc.Users where it.Id == id select it).First();
             x.chkAdmsn = "1";
-            sdc.Entry(x).State = System.Data.EntityState.Modified;
+            sdc.Entry(x).State = System.Data.Entity.EntityState.Modified;
             sdc.SaveChanges();
             return Redirect("Admissions");
         }

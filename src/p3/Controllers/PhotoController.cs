@@ -96,7 +96,7 @@ namespace p3.Controllers
             }
             file.SaveAs(Server.MapPath("~\\Files\\" + fileName));
             ph.imgName = fileName;
-            de.Entry(ph).State = System.Data.EntityState.Modified;
+            de.Entry(ph).State = System.Data.Entity.EntityState.Modified;
             de.SaveChanges();
             return RedirectToAction("UpdatePhoto");
 

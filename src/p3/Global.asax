@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="p3.MvcApplication" Language="C#" %>
