@@ -126,6 +126,7 @@ namespace p3.Controllers
             S.AnnualExpenses = AnnulExpense;
             S.FOccupation = FOccu;
             S.FContact = FCntct;
+            S.RollNo = (int)Session["UId"];
 
 
             sdc.Scholorships.Add(S);
@@ -206,7 +207,7 @@ namespace p3.Controllers
                 if(U.Id.Equals(Session["UId"]))
                 {
                   string s = "asd";
-                  if (U.chkAdmsn.Equals(s))
+                  if (s.Equals(U.chkAdmsn))
                   {
                     ViewBag.Reject = "reject";
                     return View();

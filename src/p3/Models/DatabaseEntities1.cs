@@ -1,6 +1,8 @@
 namespace p3.Models
 {
+    using System;
     using System.Data.Entity;
+    using System.Data.SQLite;
     using System.IO;
     using System.Web;
 
@@ -9,7 +11,26 @@ namespace p3.Models
         public DatabaseEntities1() : base("name=DatabaseEntities1") { }
 
         // The SQLite provider can't create a database: the schema below is run at start instead.
-        static DatabaseEntities1() { Database.SetInitializer<DatabaseEntities1>(null); }
+        static DatabaseEntities1()
+        {
+            Database.SetInitializer<DatabaseEntities1>(null);
+            SQLiteFunction.RegisterFunction(typeof(CharIndex));
+        }
+
+        /// <summary>
+        /// The EF provider turns String.Contains into CHARINDEX(part, text), which only its own SQLite build has:
+        /// the 1-based position of part in text, 0 when it is missing.
+        /// </summary>
+        [SQLiteFunction(Name = "CHARINDEX", Arguments = 2, FuncType = FunctionType.Scalar)]
+        private class CharIndex : SQLiteFunction
+        {
+            public override object Invoke(object[] args)
+            {
+                if (args[0] is string part && args[1] is string text)
+                    return text.IndexOf(part, StringComparison.Ordinal) + 1;
+                return null;
+            }
+        }
 
         public virtual DbSet<User> Users { get; set; }
         public virtual DbSet<Admission> Admissions { get; set; }
