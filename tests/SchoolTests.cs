@@ -31,10 +31,6 @@ public class SchoolTests
         return await applied.Content.ReadAsStringAsync();
     }
 
-    /// <summary>The id in the action link of the table row that starts with the given cell.</summary>
-    static string Link(string page, string firstCell, string action) =>
-        Regex.Match(page, "<tr>\\s*<td>" + firstCell + "</td>(?:(?!</tr>).)*?" + action + "\\?id=(\\d+)", RegexOptions.Singleline).Groups[1].Value;
-
     async Task<(HttpClient browser, string id, string name)> Admitted()
     {
         var pupil = await SignUp();
@@ -59,7 +55,7 @@ public class SchoolTests
         Assert.DoesNotContain("rejected", await rejected.browser.GetStringAsync("/Home/Admissions"));
         await Apply(rejected.browser, rejected.id);
         string forms = await admin.GetStringAsync("/Admin/AdmissionForms");
-        await admin.GetAsync("/Admin/DeleteForm?id=" + Link(forms, rejected.id, "DeleteForm"));
+        await admin.GetAsync("/Admin/DeleteForm?id=" + SiteFixture.Link(forms, "<tr>\\s*<td>" + rejected.id + "</td>", "DeleteForm"));
         Assert.Contains("was rejected", await rejected.browser.GetStringAsync("/Home/Admissions"));
     }
 
@@ -79,7 +75,7 @@ public class SchoolTests
         }
         await admin.GetAsync("/Admin/AddSForms?id=" + first.id);
         string forms = await admin.GetStringAsync("/Admin/ScholorForms");
-        await admin.GetAsync("/Admin/DeleteSForm?id=" + Link(forms, second.id, "DeleteSForm"));
+        await admin.GetAsync("/Admin/DeleteSForm?id=" + SiteFixture.Link(forms, "<tr>\\s*<td>" + second.id + "</td>", "DeleteSForm"));
         string users = await admin.GetStringAsync("/Admin/ViewUsers");
         Assert.Matches("<td>" + first.name + "</td>.*?<td>done</td>", users);
         Assert.Matches("<td>" + second.name + "</td>.*?<td>delt</td>", users);
@@ -92,7 +88,7 @@ public class SchoolTests
         await site.Browser().Post("/Home/AddMsg", ("name", text), ("email", "v@x"), ("msg", "Hello"));
         string messages = await admin.GetStringAsync("/Admin/Messages");
         Assert.Contains(text, messages);
-        await admin.GetAsync("/Admin/DeleteMessage?id=" + Link(messages, text, "DeleteMessage"));
+        await admin.GetAsync("/Admin/DeleteMessage?id=" + SiteFixture.Link(messages, text, "DeleteMessage"));
         Assert.DoesNotContain(text, await admin.GetStringAsync("/Admin/Messages"));
     }
 

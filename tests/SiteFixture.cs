@@ -53,6 +53,11 @@ public class SiteFixture : IDisposable
     /// <summary>A browser-like client: it keeps the session cookie and follows redirects.</summary>
     public HttpClient Browser() => new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(Address) };
 
+    /// <summary>The id in the first action link after the pattern, within its table row.</summary>
+    public static string Link(string page, string pattern, string action) =>
+        System.Text.RegularExpressions.Regex.Match(page, pattern + "(?:(?!</tr>).)*?" + action + "\\?id=(\\d+)",
+            System.Text.RegularExpressions.RegexOptions.Singleline).Groups[1].Value;
+
     public static string Unique(string name) => name + Guid.NewGuid().ToString("N").Substring(0, 8);
 
     public void Dispose() => site.Kill(true);

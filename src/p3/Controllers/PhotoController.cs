@@ -94,7 +94,7 @@ namespace p3.Controllers
             {
                 return new HttpStatusCodeResult(System.Net.HttpStatusCode.BadRequest);
             }
-            file.SaveAs(Server.MapPath("~\\Files\\" + fileName));
+            file.SaveAs(Server.MapPath("~/Files/" + fileName));
             ph.imgName = fileName;
             de.Entry(ph).State = System.Data.Entity.EntityState.Modified;
             de.SaveChanges();
@@ -134,7 +134,7 @@ namespace p3.Controllers
             {
                 return new HttpStatusCodeResult(System.Net.HttpStatusCode.BadRequest);
             }
-            file.SaveAs(Server.MapPath("~\\Files\\" + fileName));
+            file.SaveAs(Server.MapPath("~/Files/" + fileName));
             photo.imgName = fileName;
             photo.AlbumId = id;
             de.Photos.Add(photo);
