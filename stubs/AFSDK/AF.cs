@@ -28,11 +28,18 @@ namespace OSIsoft.AF
     /// A list looked up by name (null when the name is missing). Adding to a list that belongs to an
     /// object links the item to that object and marks its database as changed.
     /// </summary>
-    public class AFNamedCollectionList<T> : Collection<T> where T : AFNamedObject
+    public class AFNamedCollectionList<T> : Collection<T> where T : AFNamedObject, new()
     {
         internal AFNamedObject Owner;
 
         public T this[string name] => this.FirstOrDefault(item => item.Name == name);
+
+        public T Add(string name)
+        {
+            T item = new T { Name = name };
+            Add(item);
+            return item;
+        }
 
         public bool Contains(string name) => this[name] != null;
 

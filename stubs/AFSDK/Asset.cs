@@ -33,18 +33,12 @@ namespace OSIsoft.AF.Asset
 
     public class AFElements : AFNamedCollectionList<AFElement>
     {
-        public AFElement Add(string name)
-        {
-            return Add(name, null);
-        }
-
         /// <summary>An element made from a template gets an attribute for each attribute template.</summary>
         public AFElement Add(string name, AFElementTemplate template)
         {
             AFElement element = new AFElement { Name = name };
-            if (template != null)
-                foreach (AFAttributeTemplate attributeTemplate in template.AttributeTemplates)
-                    element.Attributes.Add(new AFAttribute { Name = attributeTemplate.Name });
+            foreach (AFAttributeTemplate attributeTemplate in template.AttributeTemplates)
+                element.Attributes.Add(attributeTemplate.Name);
             Add(element);
             return element;
         }
@@ -102,15 +96,7 @@ namespace OSIsoft.AF.Asset
         public AFCategories Categories { get; } = new AFCategories();
     }
 
-    public class AFElementTemplates : AFNamedCollectionList<AFElementTemplate>
-    {
-        public AFElementTemplate Add(string name)
-        {
-            AFElementTemplate template = new AFElementTemplate { Name = name };
-            Add(template);
-            return template;
-        }
-    }
+    public class AFElementTemplates : AFNamedCollectionList<AFElementTemplate> { }
 
     public class AFAttributeTemplate : AFNamedObject
     {
@@ -125,15 +111,7 @@ namespace OSIsoft.AF.Asset
         public AFCategories Categories { get; } = new AFCategories();
     }
 
-    public class AFAttributeTemplates : AFNamedCollectionList<AFAttributeTemplate>
-    {
-        public AFAttributeTemplate Add(string name)
-        {
-            AFAttributeTemplate template = new AFAttributeTemplate { Name = name };
-            Add(template);
-            return template;
-        }
-    }
+    public class AFAttributeTemplates : AFNamedCollectionList<AFAttributeTemplate> { }
 
     public class AFPort : AFNamedObject { }
     public class AFPorts : AFNamedCollectionList<AFPort> { }

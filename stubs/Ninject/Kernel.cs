@@ -24,7 +24,7 @@ namespace Ninject
         /// <summary>Creates one instance of each binding of T, in the order they were bound.</summary>
         public IEnumerable<T> GetAll<T>()
         {
-            IContext context = new Context { Kernel = this };
+            IContext context = new Context();
             return bindings.Where(b => b.Key == typeof(T)).Select(b => (T)b.Value(context)).ToList();
         }
 
@@ -33,17 +33,11 @@ namespace Ninject
             bindings.Clear();
         }
 
-        private class Context : IContext
-        {
-            public IKernel Kernel { get; set; }
-        }
+        private class Context : IContext { }
     }
 
     /// <summary>What a binding's method is handed when the kernel resolves it.</summary>
-    public interface IContext
-    {
-        IKernel Kernel { get; }
-    }
+    public interface IContext { }
 
     public class BindingBuilder<T>
     {
