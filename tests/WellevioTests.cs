@@ -16,7 +16,8 @@ using Xunit;
 
 public class WellevioTests
 {
-    const string Content = @"[{ 'Name': 'TestSystem', 'Databases': [{ 'Name': 'TestDb',
+    const string Content = @"[{ 'Name': 'Other', 'Databases': [{ 'Name': 'Database1' }] },
+      { 'Name': 'OSI', 'Databases': [{ 'Name': 'Spare' }, { 'Name': 'Database1',
         'Elements': [{ 'Name': 'Site', 'Attributes': [{ 'Name': 'Depth', 'Value': 7 }],
                        'Elements': [{ 'Name': 'Well7' }] }],
         'EnumerationSets': [{ 'Name': 'Mode', 'Values': [{ 'Name': 'Auto', 'Value': 3 }] }],
@@ -61,11 +62,12 @@ public class WellevioTests
     }
 
     [Fact]
-    public void InitConnectsToTheDefaultDatabaseOrFails()
+    public void InitConnectsToTheNamedDatabaseOrFails()
     {
         Connect(Content);
-        Assert.Equal("TestDb", PIAFSDK.database.Name);
-        Assert.Equal("TestSystem", PIAFSDK.database.PISystem.Name);
+        Assert.Equal("Database1", PIAFSDK.database.Name);
+        Assert.Equal("OSI", PIAFSDK.database.PISystem.Name);
+        Assert.Equal("Site", PIAFSDK.database.Elements[0].Name);
         var e = Assert.Throws<NullReferenceException>(() => Connect("[{ 'Name': 'Empty' }]"));
         Assert.Equal("Database is null", e.Message);
     }

@@ -31,8 +31,8 @@ namespace WELLEVIO
         {
             Setup();
             database = GetDatabase(AFServer, DatabaseString);
-            // GetDatabase can yield null when the default system has no default database; failing
-            // here stops later calls from hitting a null database.
+            // GetDatabase yields null when the named system or database is missing; failing here
+            // stops later calls from hitting a null database.
             if (database == null)
                 throw new NullReferenceException("Database is null");
             Console.WriteLine("PI Settings initialised");
@@ -63,8 +63,7 @@ namespace WELLEVIO
         }
 
         /// <summary>
-        /// Both arguments are ignored: the result is always the default database of the default
-        /// system, whatever names were passed.
+        /// The named database of the named system, or null when either is missing.
         /// </summary>
         public static AFDatabase GetDatabase(string server, string database)
         {
@@ -73,8 +72,8 @@ namespace WELLEVIO
             {
                 Console.WriteLine(system.Name);
             }
-            PISystem defaultSystem = systems.DefaultPISystem;
-            return defaultSystem.Databases.DefaultDatabase;
+            PISystem namedSystem = systems[server];
+            return namedSystem?.Databases[database];
         }
 
         public static void CreateFeedersRootElement(AFDatabase database)

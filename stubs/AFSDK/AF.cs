@@ -69,9 +69,6 @@ namespace OSIsoft.AF
                 foreach (AFDatabase database in system.Databases)
                     database.CheckIn();
         }
-
-        /// <summary>The first system of the data file.</summary>
-        public PISystem DefaultPISystem => Count > 0 ? this[0] : null;
     }
 
     public class PISystem : AFNamedObject
@@ -85,11 +82,7 @@ namespace OSIsoft.AF
         public UOMDatabase UOMDatabase { get; } = new UOMDatabase();
     }
 
-    public class AFDatabases : AFNamedCollectionList<AFDatabase>
-    {
-        /// <summary>The system's first database, or null when it has none.</summary>
-        public AFDatabase DefaultDatabase => Count > 0 ? this[0] : null;
-    }
+    public class AFDatabases : AFNamedCollectionList<AFDatabase> { }
 
     public class AFDatabase : AFNamedObject
     {
