@@ -8,7 +8,13 @@ public class EventPhotoTests
 {
     private readonly HttpClient admin;
 
-    public EventPhotoTests(SiteFixture site) => admin = site.Browser();
+    private readonly SiteFixture site;
+
+    public EventPhotoTests(SiteFixture site)
+    {
+        this.site = site;
+        admin = site.Admin();
+    }
 
     [Fact]
     public async Task EventsAreAddedShownEditedAndDeleted()
@@ -20,7 +26,7 @@ public class EventPhotoTests
         Assert.Contains("value=\"" + name + "\"", await admin.GetStringAsync("/Event/EditEvents?id=" + id));
         await admin.Post("/Event/Edit", ("id", id), ("date", "2027-05-02"), ("des", name + " moved"));
         Assert.Contains("<td>2027-05-02</td><td>" + name + " moved</td>", await admin.GetStringAsync("/Event/EventsView"));
-        await admin.GetAsync("/Event/DeleteEvents?id=" + id);
+        await admin.Delete(await admin.GetStringAsync("/Event/UpdateEvents"), "/Event/DeleteEvents?id=" + id);
         Assert.DoesNotContain(name, await admin.GetStringAsync("/Event/EventsView"));
     }
 
@@ -52,10 +58,23 @@ public class EventPhotoTests
 
         var refused = await admin.PostAsync("/Photo/UploadingPhoto", Upload("notes.txt", "text", ("id", albumId)));
         Assert.Equal(HttpStatusCode.BadRequest, refused.StatusCode);
+        var vector = await admin.PostAsync("/Photo/UploadingPhoto", Upload("drawing.svg", "<svg xmlns=\"http://www.w3.org/2000/svg\"/>", ("id", albumId)));
+        Assert.Equal(HttpStatusCode.BadRequest, vector.StatusCode);
+        string named = SiteFixture.Unique("named") + ".png";
+        await admin.Post("/Photo/AddPhoto", ("img", named), ("id", albumId));
+        Assert.Contains("src=\"/Files/" + named + "\"", await admin.GetStringAsync("/Photo/AlbumPics?id=" + albumId));
 
-        await admin.GetAsync("/Photo/DeletePhoto?id=" + photoId);
-        Assert.DoesNotContain(second, await admin.GetStringAsync("/Photo/AlbumPics?id=" + albumId));
+        // a plain GET deletes nothing, and a visitor who is not signed in adds nothing
         await admin.GetAsync("/Photo/DeleteAlbum?id=" + albumId);
+        await site.Browser().Post("/Photo/AddPhoto", ("img", "stray.png"), ("id", albumId));
+        Assert.Contains(album, await admin.GetStringAsync("/Photo/ShowAlbum"));
+        Assert.DoesNotContain("stray.png", await admin.GetStringAsync("/Photo/AlbumPics?id=" + albumId));
+        string photos = await admin.GetStringAsync("/Photo/EditPhoto?id=" + albumId);
+        var deleted = await admin.Delete(photos, "/Photo/DeletePhoto/" + photoId);
+        Assert.Equal("/Photo/UpdatePhoto", deleted.RequestMessage.RequestUri.AbsolutePath);
+        Assert.DoesNotContain(second, await admin.GetStringAsync("/Photo/AlbumPics?id=" + albumId));
+        deleted = await admin.Delete(await deleted.Content.ReadAsStringAsync(), "/Photo/DeleteAlbum/" + albumId);
+        Assert.Equal(HttpStatusCode.OK, deleted.StatusCode);
         Assert.DoesNotContain(album, await admin.GetStringAsync("/Photo/ShowAlbum"));
     }
 }

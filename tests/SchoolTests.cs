@@ -12,7 +12,7 @@ public class SchoolTests
     public SchoolTests(SiteFixture site)
     {
         this.site = site;
-        admin = site.Browser();
+        admin = site.Admin();
     }
 
     async Task<(HttpClient browser, string id, string name)> SignUp()
@@ -55,7 +55,7 @@ public class SchoolTests
         Assert.DoesNotContain("rejected", await rejected.browser.GetStringAsync("/Home/Admissions"));
         await Apply(rejected.browser, rejected.id);
         string forms = await admin.GetStringAsync("/Admin/AdmissionForms");
-        await admin.GetAsync("/Admin/DeleteForm?id=" + SiteFixture.Link(forms, "<tr>\\s*<td>" + rejected.id + "</td>", "DeleteForm"));
+        await admin.Delete(forms, "/Admin/DeleteForm?id=" + SiteFixture.Link(forms, "<tr>\\s*<td>" + rejected.id + "</td>", "DeleteForm"));
         Assert.Contains("was rejected", await rejected.browser.GetStringAsync("/Home/Admissions"));
     }
 
@@ -75,7 +75,7 @@ public class SchoolTests
         }
         await admin.GetAsync("/Admin/AddSForms?id=" + first.id);
         string forms = await admin.GetStringAsync("/Admin/ScholorForms");
-        await admin.GetAsync("/Admin/DeleteSForm?id=" + SiteFixture.Link(forms, "<tr>\\s*<td>" + second.id + "</td>", "DeleteSForm"));
+        await admin.Delete(forms, "/Admin/DeleteSForm?id=" + SiteFixture.Link(forms, "<tr>\\s*<td>" + second.id + "</td>", "DeleteSForm"));
         string users = await admin.GetStringAsync("/Admin/ViewUsers");
         Assert.Matches("<td>" + first.name + "</td>.*?<td>done</td>", users);
         Assert.Matches("<td>" + second.name + "</td>.*?<td>delt</td>", users);
@@ -88,7 +88,7 @@ public class SchoolTests
         await site.Browser().Post("/Home/AddMsg", ("name", text), ("email", "v@x"), ("msg", "Hello"));
         string messages = await admin.GetStringAsync("/Admin/Messages");
         Assert.Contains(text, messages);
-        await admin.GetAsync("/Admin/DeleteMessage?id=" + SiteFixture.Link(messages, text, "DeleteMessage"));
+        await admin.Delete(messages, "/Admin/DeleteMessage?id=" + SiteFixture.Link(messages, text, "DeleteMessage"));
         Assert.DoesNotContain(text, await admin.GetStringAsync("/Admin/Messages"));
     }
 
@@ -96,11 +96,16 @@ public class SchoolTests
     public async Task UsersAreListedSearchedAndDeleted()
     {
         var user = await SignUp();
-        Assert.Contains(user.name, await admin.GetStringAsync("/Admin/ViewUsers"));
+        string users = await admin.GetStringAsync("/Admin/ViewUsers");
+        Assert.Contains(user.name, users);
         var found = await (await admin.Post("/Admin/Search", ("str", user.name.Substring(3)))).Content.ReadAsStringAsync();
         Assert.Contains(user.name, found);
         Assert.DoesNotContain("<td>admin</td>", found);
+        // a plain GET, signed in or not, deletes nothing: deleting takes the page's form
+        await site.Browser().GetAsync("/Admin/DeleteUser?id=" + user.id);
         await admin.GetAsync("/Admin/DeleteUser?id=" + user.id);
+        Assert.Contains(user.name, await admin.GetStringAsync("/Admin/ViewUsers"));
+        await admin.Delete(users, "/Admin/DeleteUser/" + user.id);
         Assert.DoesNotContain(user.name, await admin.GetStringAsync("/Admin/ViewUsers"));
     }
 }

@@ -12,13 +12,14 @@ using Xunit;
 public class SiteFixture : IDisposable
 {
     private readonly Process site;
-    public readonly string Address;
+    public readonly string Address, Root;
 
     public SiteFixture()
     {
         string root = AppContext.BaseDirectory;
         while (!File.Exists(Path.Combine(root, "All.slnx")))
             root = Path.GetDirectoryName(root);
+        Root = root;
         int port = FreePort(), fastcgiPort = FreePort();
         var start = new ProcessStartInfo("bash", Path.Combine(root, "src", "p3", "start.sh")) { RedirectStandardOutput = true };
         start.Environment["P3_PORT"] = port.ToString();
@@ -53,6 +54,14 @@ public class SiteFixture : IDisposable
     /// <summary>A browser-like client: it keeps the session cookie and follows redirects.</summary>
     public HttpClient Browser() => new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer() }) { BaseAddress = new Uri(Address) };
 
+    /// <summary>A browser signed in as the administrator.</summary>
+    public HttpClient Admin()
+    {
+        var admin = Browser();
+        admin.Post("/Home/SignInUser", ("name", "admin"), ("password", "admin")).Wait();
+        return admin;
+    }
+
     /// <summary>The id in the first action link after the pattern, within its table row.</summary>
     public static string Link(string page, string pattern, string action) =>
         System.Text.RegularExpressions.Regex.Match(page, pattern + "(?:(?!</tr>).)*?" + action + "\\?id=(\\d+)",
@@ -73,4 +82,9 @@ public static class BrowserExtensions
         var form = new FormUrlEncodedContent(Array.ConvertAll(fields, f => new System.Collections.Generic.KeyValuePair<string, string>(f.Item1, f.Item2)));
         return await browser.PostAsync(path, form);
     }
+
+    /// <summary>Posts a delete form to path (with the id) with the anti-forgery token of the page that shows it.</summary>
+    public static async Task<HttpResponseMessage> Delete(this HttpClient browser, string page, string path) =>
+        await browser.Post(path, ("__RequestVerificationToken",
+            System.Text.RegularExpressions.Regex.Match(page, "__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)").Groups[1].Value));
 }

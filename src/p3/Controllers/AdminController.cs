@@ -8,6 +8,7 @@ using p3.Models;
 
 namespace p3.Controllers
 {
+    [AdminOnly]
     public class AdminController : Controller
     {
 
@@ -19,6 +20,7 @@ namespace p3.Controllers
         }
         public ActionResult SignOut()
         {
+            Session.Abandon();
             return Redirect("/Home/Index");
         }
 
@@ -81,6 +83,7 @@ namespace p3.Controllers
       }
       
 
+      [HttpPost, ValidateAntiForgeryToken]
       public ActionResult DeleteForm(int id)
       {
         var Edit = (from it in sdc.Admissions where it.Id == id select it).First();
@@ -90,7 +93,7 @@ namespace p3.Controllers
         sdc.Admissions.Remove(Edit); //delete from table
         sdc.SaveChanges();
 
-        return Redirect("SetValue");
+        return RedirectToAction("SetValue");
 
       }
 
@@ -131,7 +134,7 @@ namespace p3.Controllers
         sdc.Students.Add(s);
         sdc.SaveChanges();
         Session["df"] = id;
-        return Redirect("Delete");
+        return RedirectToAction("Delete");
       }
 
       public ActionResult Delete()
@@ -151,22 +154,24 @@ namespace p3.Controllers
 
       }
 
+      [HttpPost, ValidateAntiForgeryToken]
       public ActionResult DeleteUser(int id)
       {
         var Edit = (from it in sdc.Users where it.Id == id select it).First();
         sdc.Users.Remove(Edit);
         sdc.SaveChanges();
 
-        return Redirect("ViewUsers");
+        return RedirectToAction("ViewUsers");
       }
 
+      [HttpPost, ValidateAntiForgeryToken]
       public ActionResult DeleteMessage(int id)
       {
         var Edit = (from it in sdc.Contacts where it.Id == id select it).First();
         sdc.Contacts.Remove(Edit);
         sdc.SaveChanges();
 
-        return Redirect("Messages");
+        return RedirectToAction("Messages");
       }
 
 
@@ -182,7 +187,7 @@ namespace p3.Controllers
        Session["SId"] = i;  
 
 
-        return Redirect("SetValueS");
+        return RedirectToAction("SetValueS");
       }
       public ActionResult SetValueS()
       {
@@ -199,6 +204,7 @@ namespace p3.Controllers
         return Redirect("ScholorForms");
       }
       
+      [HttpPost, ValidateAntiForgeryToken]
       public ActionResult DeleteSForm(int id)
       {
         var Edit = (from it in sdc.Scholorships where it.Id == id select it).First();
@@ -207,7 +213,7 @@ namespace p3.Controllers
         sdc.Scholorships.Remove(Edit);
         sdc.SaveChanges();
 
-        return Redirect("SetValueSC");
+        return RedirectToAction("SetValueSC");
       }
 
       public ActionResult SetValueSC()
@@ -223,6 +229,13 @@ namespace p3.Controllers
 
 
         return Redirect("ScholorForms");
+      }
+
+      protected override void Dispose(bool disposing)
+      {
+        if (disposing)
+          sdc.Dispose();
+        base.Dispose(disposing);
       }
     }
 }

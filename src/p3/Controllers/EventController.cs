@@ -61,6 +61,7 @@ namespace p3.Controllers
 
 
 
+    [AdminOnly]
     public ActionResult Edit(int id, string date, string des)
     {
       var x = (from it in de.Events where it.Id == id select it).First();
@@ -71,18 +72,20 @@ namespace p3.Controllers
       de.Entry(x).State = System.Data.Entity.EntityState.Modified;
       de.SaveChanges();
 
-      return Redirect("UpdateEvents");
+      return RedirectToAction("UpdateEvents");
     }
 
+    [AdminOnly, HttpPost, ValidateAntiForgeryToken]
     public ActionResult DeleteEvents(int id)
     {
       var Edit = (from it in de.Events where it.Id == id select it).First();
       de.Events.Remove(Edit);
       de.SaveChanges();
 
-      return Redirect("UpdateEvents");
+      return RedirectToAction("UpdateEvents");
     }
 
+    [AdminOnly]
     public ActionResult AddEvent(string date, string des)
     {
       try
@@ -97,13 +100,20 @@ namespace p3.Controllers
       catch (Exception e)
       {
         ViewBag.InvalidSignUp = "invalid";
-        return Redirect("Index");
+        return View("Index");
       }
 
     }
     public ActionResult Index()
     {
       return View();
+    }
+
+    protected override void Dispose(bool disposing)
+    {
+      if (disposing)
+        de.Dispose();
+      base.Dispose(disposing);
     }
   }
 }

@@ -1,5 +1,8 @@
 using System;
+using System.Configuration;
 using System.Linq;
+using System.Security.Cryptography;
+using System.Text;
 using System.Web;
 using System.Web.Mvc;
 using p3.Models;
@@ -20,11 +23,15 @@ namespace p3.Controllers
         public ActionResult SignInUser(string name, string password)
         {
 
-            if (name.Equals("admin") && password.Equals("admin"))
+            if (ConfigurationManager.AppSettings["AdminName"].Equals(name) && ConfigurationManager.AppSettings["AdminPassword"].Equals(password))
+            {
+                Session["Admin"] = name;
                 return Redirect("/Admin/MainAdmin");
+            }
             try
             {
-                var User = (from x in sdc.Users where x.UserName.Equals(name) && x.Password.Equals(password) select x).First();
+                string hash = HashPassword(name, password);
+                var User = (from x in sdc.Users where x.UserName.Equals(name) && x.Password.Equals(hash) select x).First();
                 Session["Name"] = name;
                 Session["UId"] = User.Id;
 
@@ -51,7 +58,7 @@ namespace p3.Controllers
 
                 user.UserName = name;
                 user.Email = email;
-                user.Password = password;
+                user.Password = HashPassword(name, password);
 
                 sdc.Users.Add(user);
                 sdc.SaveChanges();
@@ -65,7 +72,7 @@ namespace p3.Controllers
             {
 
                 ViewBag.InvalidSignUp = "invalid";
-                return Redirect("Index");
+                return View("Index");
 
             }
         }
@@ -168,6 +175,7 @@ namespace p3.Controllers
 
     public ActionResult SignOut()
     {
+      Session.Abandon();
       return Redirect("Index");
     }
 
@@ -269,6 +277,20 @@ namespace p3.Controllers
         public ActionResult AcceptForm()
         {
             return View();
+        }
+
+        /// <summary>A slow, salted hash (PBKDF2) of the password, to store and compare; the user's name is the salt.</summary>
+        static string HashPassword(string name, string password)
+        {
+            using (var kdf = new Rfc2898DeriveBytes(password, Encoding.UTF8.GetBytes("p3 user " + name), 10000))
+                return Convert.ToBase64String(kdf.GetBytes(32));
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                sdc.Dispose();
+            base.Dispose(disposing);
         }
     }
 }

@@ -85,7 +85,7 @@ namespace p3.Controllers
             return View(arrayList);
         }
 
-        [HttpPost]
+        [AdminOnly, HttpPost]
         public ActionResult Edit(Photo ph)
         {
             HttpPostedFileBase file = Request.Files[0];
@@ -101,22 +101,25 @@ namespace p3.Controllers
             return RedirectToAction("UpdatePhoto");
 
         }
+        [AdminOnly, HttpPost, ValidateAntiForgeryToken]
         public ActionResult DeletePhoto(int id)
         {
             Photo photo = de.Photos.First(it => it.Id == id);
             de.Photos.Remove(photo);
             de.SaveChanges();
-            return Redirect("UpdatePhoto");
+            return RedirectToAction("UpdatePhoto");
         }
-        public ActionResult AddPhoto(string img)
+        [AdminOnly]
+        public ActionResult AddPhoto(string img, int id)
         {
             try
             {
                 Photo photo = new Photo();
                 photo.imgName = img;
+                photo.AlbumId = id;
                 de.Photos.Add(photo);
                 de.SaveChanges();
-                return Redirect("UpdatePhoto");
+                return RedirectToAction("UpdatePhoto");
             }
             catch (Exception)
             {
@@ -124,7 +127,7 @@ namespace p3.Controllers
             }
         }
 
-        [HttpPost]
+        [AdminOnly, HttpPost]
         public ActionResult UploadingPhoto(string imgName, int id)
         {
             Photo photo = new Photo();
@@ -142,6 +145,7 @@ namespace p3.Controllers
             return RedirectToAction("UpdatePhoto");
 
         }
+        [AdminOnly]
         public ActionResult AddAlbum(string AlbumName)
         {
             Album album = new Album();
@@ -150,12 +154,13 @@ namespace p3.Controllers
             de.SaveChanges();
             return Redirect("UpdatePhoto");
         }
+        [AdminOnly, HttpPost, ValidateAntiForgeryToken]
         public ActionResult DeleteAlbum(int id)
         {
             Album album = de.Albums.First(it => it.Id == id);
             de.Albums.Remove(album);
             de.SaveChanges();
-            return Redirect("UpdatePhoto");
+            return RedirectToAction("UpdatePhoto");
         }
 
         private static bool IsImageFile(string fileName)
@@ -165,7 +170,16 @@ namespace p3.Controllers
                 return false;
             }
             string mimeType = MimeMapping.GetMimeMapping(fileName);
-            return mimeType != null && mimeType.StartsWith("image/", StringComparison.OrdinalIgnoreCase);
+            // SVG is left out: it may carry script, which would run from this site when the file is served.
+            return mimeType != null && mimeType.StartsWith("image/", StringComparison.OrdinalIgnoreCase)
+                && !mimeType.Equals("image/svg+xml", StringComparison.OrdinalIgnoreCase);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                de.Dispose();
+            base.Dispose(disposing);
         }
     }
 }
