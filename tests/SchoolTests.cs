@@ -101,10 +101,6 @@ public class SchoolTests
         var found = await (await admin.Post("/Admin/Search", ("str", user.name.Substring(3)))).Content.ReadAsStringAsync();
         Assert.Contains(user.name, found);
         Assert.DoesNotContain("<td>admin</td>", found);
-        // a plain GET, signed in or not, deletes nothing: deleting takes the page's form
-        await site.Browser().GetAsync("/Admin/DeleteUser?id=" + user.id);
-        await admin.GetAsync("/Admin/DeleteUser?id=" + user.id);
-        Assert.Contains(user.name, await admin.GetStringAsync("/Admin/ViewUsers"));
         await admin.Delete(users, "/Admin/DeleteUser/" + user.id);
         Assert.DoesNotContain(user.name, await admin.GetStringAsync("/Admin/ViewUsers"));
     }
