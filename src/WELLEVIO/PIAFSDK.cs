@@ -188,50 +188,50 @@ namespace WELLEVIO
             return properties;
         }
 
-        private static object GetPorts(AFPorts aFPorts)
+        private static object GetPorts(AFPorts ports)
         {
             List<object> names = new List<object>();
-            foreach (AFPort port in aFPorts)
+            foreach (AFPort port in ports)
                 names.Add(port.Name);
             return names;
         }
 
-        private static object GetCategories(AFCategories aFCategories)
+        private static object GetCategories(AFCategories categories)
         {
             List<object> names = new List<object>();
-            foreach (AFCategory category in aFCategories)
+            foreach (AFCategory category in categories)
                 names.Add(category.Name);
             return names;
         }
 
-        private static object GetAnalyses(AFAnalyses aFAnalyses)
+        private static object GetAnalyses(AFAnalyses analyses)
         {
             List<object> names = new List<object>();
-            foreach (AFAnalysis analysis in aFAnalyses)
+            foreach (AFAnalysis analysis in analyses)
                 names.Add(analysis.Name);
             return names;
         }
 
-        private static object GetNotificationRules(AFNotificationRules aFNotificationRules)
+        private static object GetNotificationRules(AFNotificationRules rules)
         {
             List<object> names = new List<object>();
-            foreach (AFNotificationRule rule in aFNotificationRules)
+            foreach (AFNotificationRule rule in rules)
                 names.Add(rule.Name);
             return names;
         }
 
-        private static object GetParents(AFNamedCollectionList<AFElement> aFElements)
+        private static object GetParents(AFNamedCollectionList<AFElement> parents)
         {
             List<object> names = new List<object>();
-            foreach (AFElement parent in aFElements)
+            foreach (AFElement parent in parents)
                 names.Add(parent.Name);
             return names;
         }
 
-        private static object GetModels(AFNamedCollectionList<AFModel> aFModels)
+        private static object GetModels(AFNamedCollectionList<AFModel> models)
         {
             List<object> names = new List<object>();
-            foreach (AFModel model in aFModels)
+            foreach (AFModel model in models)
                 names.Add(model.Name);
             return names;
         }
@@ -284,9 +284,9 @@ namespace WELLEVIO
                     else if (property.Name == "AttributeTemplates")
                         properties[property.Name] = GetAttributeTemplates((AFAttributeTemplates)value);
                     else if (property.Name == "ParentReferenceTypes")
-                        properties[property.Name] = GetParentReferenceTypes((AFNamedCollectionList<AFReferenceType>)value);
+                        properties[property.Name] = GetReferenceTypes((AFNamedCollectionList<AFReferenceType>)value);
                     else if (property.Name == "ChildReferenceTypes")
-                        properties[property.Name] = GetParentReferenceTypes((AFNamedCollectionList<AFReferenceType>)value);
+                        properties[property.Name] = GetReferenceTypes((AFNamedCollectionList<AFReferenceType>)value);
                     else if (property.Name == "AnalysisTemplates")
                         properties[property.Name] = GetAnalysisTemplates((AFAnalysisTemplates)value);
                     else if (property.Name == "NotificationRuleTemplates")
@@ -306,26 +306,26 @@ namespace WELLEVIO
             return ConvertToJson(result);
         }
 
-        private static object GetNotificationRuleTemplates(AFNotificationRuleTemplates aFNotificationRuleTemplates)
+        private static object GetNotificationRuleTemplates(AFNotificationRuleTemplates ruleTemplates)
         {
             List<object> names = new List<object>();
-            foreach (AFNotificationRuleTemplate ruleTemplate in aFNotificationRuleTemplates)
+            foreach (AFNotificationRuleTemplate ruleTemplate in ruleTemplates)
                 names.Add(ruleTemplate.Name);
             return names;
         }
 
-        private static object GetAnalysisTemplates(AFAnalysisTemplates aFAnalysisTemplates)
+        private static object GetAnalysisTemplates(AFAnalysisTemplates analysisTemplates)
         {
             List<object> names = new List<object>();
-            foreach (AFAnalysisTemplate analysisTemplate in aFAnalysisTemplates)
+            foreach (AFAnalysisTemplate analysisTemplate in analysisTemplates)
                 names.Add(analysisTemplate.Name);
             return names;
         }
 
-        private static object GetParentReferenceTypes(AFNamedCollectionList<AFReferenceType> aFReferenceTypes)
+        private static object GetReferenceTypes(AFNamedCollectionList<AFReferenceType> referenceTypes)
         {
             List<object> names = new List<object>();
-            foreach (AFReferenceType referenceType in aFReferenceTypes)
+            foreach (AFReferenceType referenceType in referenceTypes)
                 names.Add(referenceType.Name);
             return names;
         }

@@ -40,7 +40,7 @@ namespace WELLEVIO
                 HttpListenerContext context = await listener.GetContextAsync();
                 if (!context.Request.IsWebSocketRequest)
                 {
-                    context.Response.StatusCode = 400;
+                    context.Response.StatusCode = (int)HttpStatusCode.BadRequest;
                     context.Response.Close();
                     continue;
                 }
