@@ -40,8 +40,8 @@ namespace p3.Controllers
       public ActionResult Search(string str)
         {
             
-            var id = sdc.Users.Where(x => x.UserName.Contains(str)).ToList();
-       return View(id);
+            var users = sdc.Users.Where(x => x.UserName.Contains(str)).ToList();
+       return View(users);
         }
 
 
@@ -86,11 +86,11 @@ namespace p3.Controllers
       [HttpPost, ValidateAntiForgeryToken]
       public ActionResult DeleteForm(int id)
       {
-        var Edit = (from it in sdc.Admissions where it.Id == id select it).First();
+        var admission = (from it in sdc.Admissions where it.Id == id select it).First();
 
-        Session["UId"] = Edit.FormNo;
+        Session["UId"] = admission.FormNo;
 
-        sdc.Admissions.Remove(Edit); //delete from table
+        sdc.Admissions.Remove(admission); //delete from table
         sdc.SaveChanges();
 
         return RedirectToAction("SetValue");
@@ -103,10 +103,9 @@ namespace p3.Controllers
         int id = (int)Session["UId"];
 
 
-        var x = (from it in sdc.Users where it.Id == id select it).First();
-        string s = "asd";
-        x.chkAdmsn = s;
-        sdc.Entry(x).State = System.Data.Entity.EntityState.Modified;
+        var user = (from it in sdc.Users where it.Id == id select it).First();
+        user.chkAdmsn = "asd";
+        sdc.Entry(user).State = System.Data.Entity.EntityState.Modified;
         sdc.SaveChanges();
 
 
@@ -143,11 +142,11 @@ namespace p3.Controllers
           string id = (string)Session["df"];
         int i = int.Parse(id);
 
-          var Edit = (from it in sdc.Admissions where it.FormNo == i select it).First();
+          var admission = (from it in sdc.Admissions where it.FormNo == i select it).First();
         
 
 
-        sdc.Admissions.Remove(Edit);
+        sdc.Admissions.Remove(admission);
         sdc.SaveChanges();
 
         return Redirect("MainAdmin");
@@ -157,8 +156,8 @@ namespace p3.Controllers
       [HttpPost, ValidateAntiForgeryToken]
       public ActionResult DeleteUser(int id)
       {
-        var Edit = (from it in sdc.Users where it.Id == id select it).First();
-        sdc.Users.Remove(Edit);
+        var user = (from it in sdc.Users where it.Id == id select it).First();
+        sdc.Users.Remove(user);
         sdc.SaveChanges();
 
         return RedirectToAction("ViewUsers");
@@ -167,8 +166,8 @@ namespace p3.Controllers
       [HttpPost, ValidateAntiForgeryToken]
       public ActionResult DeleteMessage(int id)
       {
-        var Edit = (from it in sdc.Contacts where it.Id == id select it).First();
-        sdc.Contacts.Remove(Edit);
+        var message = (from it in sdc.Contacts where it.Id == id select it).First();
+        sdc.Contacts.Remove(message);
         sdc.SaveChanges();
 
         return RedirectToAction("Messages");
@@ -178,11 +177,11 @@ namespace p3.Controllers
       public ActionResult AddSForms(string id)
       {
         int i = int.Parse(id);
-        var Edit = (from it in sdc.Scholorships where it.RollNo == i select it).First();
+        var scholarship = (from it in sdc.Scholorships where it.RollNo == i select it).First();
 
 
 
-        sdc.Scholorships.Remove(Edit);
+        sdc.Scholorships.Remove(scholarship);
         sdc.SaveChanges();
        Session["SId"] = i;  
 
@@ -194,10 +193,9 @@ namespace p3.Controllers
         int id = (int)Session["SId"];
 
 
-        var x = (from it in sdc.Users where it.Id == id select it).First();
-        string s = "done";
-        x.chkSch = s;
-        sdc.Entry(x).State = System.Data.Entity.EntityState.Modified;
+        var user = (from it in sdc.Users where it.Id == id select it).First();
+        user.chkSch = "done";
+        sdc.Entry(user).State = System.Data.Entity.EntityState.Modified;
         sdc.SaveChanges();
 
 
@@ -207,10 +205,10 @@ namespace p3.Controllers
       [HttpPost, ValidateAntiForgeryToken]
       public ActionResult DeleteSForm(int id)
       {
-        var Edit = (from it in sdc.Scholorships where it.Id == id select it).First();
+        var scholarship = (from it in sdc.Scholorships where it.Id == id select it).First();
 
-        Session["USId"] = Edit.RollNo;
-        sdc.Scholorships.Remove(Edit);
+        Session["USId"] = scholarship.RollNo;
+        sdc.Scholorships.Remove(scholarship);
         sdc.SaveChanges();
 
         return RedirectToAction("SetValueSC");
@@ -221,10 +219,9 @@ namespace p3.Controllers
         int id = (int)Session["USId"];
 
 
-        var x = (from it in sdc.Users where it.Id == id select it).First();
-        string s = "delt";
-        x.chkSch = s;
-        sdc.Entry(x).State = System.Data.Entity.EntityState.Modified;
+        var user = (from it in sdc.Users where it.Id == id select it).First();
+        user.chkSch = "delt";
+        sdc.Entry(user).State = System.Data.Entity.EntityState.Modified;
         sdc.SaveChanges();
 
 

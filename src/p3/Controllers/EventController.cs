@@ -64,12 +64,12 @@ namespace p3.Controllers
     [AdminOnly]
     public ActionResult Edit(int id, string date, string des)
     {
-      var x = (from it in de.Events where it.Id == id select it).First();
+      var evt = (from it in de.Events where it.Id == id select it).First();
 
 
-      x.Date = date;
-      x.EventDescription = des;
-      de.Entry(x).State = System.Data.Entity.EntityState.Modified;
+      evt.Date = date;
+      evt.EventDescription = des;
+      de.Entry(evt).State = System.Data.Entity.EntityState.Modified;
       de.SaveChanges();
 
       return RedirectToAction("UpdateEvents");
@@ -78,8 +78,8 @@ namespace p3.Controllers
     [AdminOnly, HttpPost, ValidateAntiForgeryToken]
     public ActionResult DeleteEvents(int id)
     {
-      var Edit = (from it in de.Events where it.Id == id select it).First();
-      de.Events.Remove(Edit);
+      var evt = (from it in de.Events where it.Id == id select it).First();
+      de.Events.Remove(evt);
       de.SaveChanges();
 
       return RedirectToAction("UpdateEvents");

@@ -31,9 +31,9 @@ namespace p3.Controllers
             try
             {
                 string hash = HashPassword(name, password);
-                var User = (from x in sdc.Users where x.UserName.Equals(name) && x.Password.Equals(hash) select x).First();
+                var user = (from x in sdc.Users where x.UserName.Equals(name) && x.Password.Equals(hash) select x).First();
                 Session["Name"] = name;
-                Session["UId"] = User.Id;
+                Session["UId"] = user.Id;
 
                 return Redirect("/Home/MainHome");
             }
@@ -113,9 +113,9 @@ namespace p3.Controllers
         {
             int id = (int)Session["UId"];
 
-            var x = (from it in sdc.Users where it.Id == id select it).First();
-            x.chkAdmsn = "1";
-            sdc.Entry(x).State = System.Data.Entity.EntityState.Modified;
+            var user = (from it in sdc.Users where it.Id == id select it).First();
+            user.chkAdmsn = "1";
+            sdc.Entry(user).State = System.Data.Entity.EntityState.Modified;
             sdc.SaveChanges();
             return Redirect("Admissions");
         }
@@ -214,8 +214,7 @@ namespace p3.Controllers
             {
                 if(U.Id.Equals(Session["UId"]))
                 {
-                  string s = "asd";
-                  if (s.Equals(U.chkAdmsn))
+                  if ("asd".Equals(U.chkAdmsn))
                   {
                     ViewBag.Reject = "reject";
                     return View();
@@ -245,8 +244,7 @@ namespace p3.Controllers
 
     public ActionResult Scholorships()
         {
-        DatabaseEntities1 co = sdc;
-        foreach (Scholorship s in co.Scholorships)
+        foreach (Scholorship s in sdc.Scholorships)
         {
           if (s.RollNo.Equals(Session["UId"]))
           {
